@@ -2319,6 +2319,42 @@ namespace ComSamp
             return LineNumber;
         }
 
+        //1パス送信開始
+        void OneLoopSend()
+        {
+            TimerStart(AccessTimer);
+            RequestLineNumber = LineNumberSet(0);
+            if (RequestLineNumber < LineSize)
+            {
+                OneLineSend();
+            }
+            else
+            {
+                //送信する行がなければ即終了
+                OneLoopEnd();
+            }
+        }
+
+        //1行のみ送信（ダブルクリック、Enter）
+        void SendReqesut(object sender)
+        {
+            RequestLineNumber = ((SendData)sender).Index;
+            OneLineSend();
+        }
+
+        /// <summary>
+        /// RequestLineNumber is LineSize here. A single pass goes back to wait mode; repeat and
+        /// logging wait for IntervalTimer_Tick to start the next pass.
+        /// </summary>
+        void OneLoopEnd()
+        {
+            AccessTimerDsp.Text = Convert.ToString((Int32)TimerMsec(AccessTimer));
+            if (SendMode == SENDMODE.OneLoopMode)
+            {
+                GotoWaitMode();
+            }
+        }
+
         void OneLineSend()
         {
             Color BackColor;
@@ -2368,6 +2404,7 @@ namespace ComSamp
             RxdText = "";
             RxdBcc = "";
             ErrorMessage = "";
+            TimeOutFlg = false;
             // The delay comes before any protocol-specific frame is written, so it applies between
             // every pair of line sends.
             TxdDelay();
@@ -2388,6 +2425,360 @@ namespace ComSamp
             // Comsts is reset to TxWait on the worker thread when the send and receive finish. The
             // tick handler reads it on the UI thread to decide whether a new pass may start.
             Comsts = COMSTS.TxWait;
+        }
+
+        //送受信完了（UIスレッド）
+        void ReceiveCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                ErrorMessage = e.Error.Message;
+            }
+            ReceiveData[RequestLineNumber].Text = RxdText;
+            BccData[RequestLineNumber].Text = RxdBcc;
+            if (ErrorMessage != "")
+            {
+                //送受信失敗
+                ErrorMessageBox(ErrorMessage);
+                GotoWaitMode();
+                return;
+            }
+            if (TimeOutFlg == true)
+            {
+                SendLamp[RequestLineNumber].BackColor = Color.Red;
+            }
+            else
+            {
+                SendLamp[RequestLineNumber].BackColor = Color.Lime;
+            }
+
+            if (SendMode == SENDMODE.OneDataMode)
+            {
+                GotoWaitMode();
+            }
+            // In wait mode Stop was pressed during the pass, so no further line is sent.
+            else if (SendMode != SENDMODE.WaitMode)
+            {
+                RequestLineNumber = LineNumberSet(RequestLineNumber + 1);
+                if (RequestLineNumber < LineSize)
+                {
+                    OneLineSend();
+                }
+                else
+                {
+                    OneLoopEnd();
+                }
+            }
+        }
+
+        //ストップウォッチ開始
+        void TimerStart(QueryPerfCounter Timer)
+        {
+            Timer.frequency = System.Diagnostics.Stopwatch.Frequency;
+            Timer.start = System.Diagnostics.Stopwatch.GetTimestamp();
+        }
+
+        //ストップウォッチ経過時間(msec)
+        double TimerMsec(QueryPerfCounter Timer)
+        {
+            return (double)(System.Diagnostics.Stopwatch.GetTimestamp() - Timer.start) * 1000 / Timer.frequency;
+        }
+
+        //送信前ディレイ
+        void TxdDelay()
+        {
+            TimerStart(DelayTimer);
+            while (TimerMsec(DelayTimer) < DelayTime)
+            {
+                Thread.Sleep(1);
+            }
+        }
+
+        //一文字受信待ち
+        //True:受信 False:タイムアウトまたは受信失敗
+        bool RxdWait()
+        {
+            while (RxdControl() == false)
+            {
+                if (ErrorMessage != "")
+                {
+                    return false;
+                }
+                if (TimerMsec(TimeOutTimer) >= TimeOutTime)
+                {
+                    TimeOutFlg = true;
+                    return false;
+                }
+                Thread.Sleep(1);
+            }
+            return true;
+        }
+
+        //受信完了したフレームの末尾2文字をBCC/LRCとして分ける
+        void RxdBccCut()
+        {
+            if (Comsts == COMSTS.RxEnd && RxdText.Length >= 2)
+            {
+                RxdBcc = RxdText.Substring(RxdText.Length - 2);
+                RxdText = RxdText.Substring(0, RxdText.Length - 2);
+            }
+        }
+
+        //BCC（排他的論理和）
+        byte BccCalc(byte[] Buff, Int32 n)
+        {
+            byte Bcc = 0;
+            for (Int32 i = 0; i < n; i++)
+            {
+                Bcc = (byte)(Bcc ^ Buff[i]);
+            }
+            return Bcc;
+        }
+
+        //CRC-16（Modbus RTU）
+        UInt16 Crc16Calc(byte[] Buff, Int32 n)
+        {
+            UInt16 Crc = 0xFFFF;
+            for (Int32 i = 0; i < n; i++)
+            {
+                Crc = (UInt16)(Crc ^ Buff[i]);
+                for (Int32 j = 0; j < 8; j++)
+                {
+                    if ((Crc & 0x0001) != 0)
+                    {
+                        Crc = (UInt16)((Crc >> 1) ^ 0xA001);
+                    }
+                    else
+                    {
+                        Crc = (UInt16)(Crc >> 1);
+                    }
+                }
+            }
+            return Crc;
+        }
+
+        //LRC（Modbus ASCII 合計の2の補数）
+        byte LrcCalc(byte[] Buff, Int32 n)
+        {
+            byte Sum = 0;
+            for (Int32 i = 0; i < n; i++)
+            {
+                Sum = (byte)(Sum + Buff[i]);
+            }
+            return (byte)(0x100 - Sum);
+        }
+
+        /// <summary>
+        /// Hex digits are taken two by two into bytes; characters that AscBin maps to 255, such as
+        /// spaces, are skipped. For example, "01 03 00 0a" gives 01 03 00 0A.
+        /// </summary>
+        Int32 HexToBin(string Text, byte[] Buff)
+        {
+            Int32 n = 0;
+            bool bHigh = true;
+            foreach (char c in Text)
+            {
+                byte b = (c < AscBin.Length) ? AscBin[c] : (byte)255;
+                if (b != 255)
+                {
+                    if (bHigh == true)
+                    {
+                        Buff[n] = (byte)(b << 4);
+                    }
+                    else
+                    {
+                        Buff[n] = (byte)(Buff[n] | b);
+                        n = n + 1;
+                    }
+                    bHigh = !bHigh;
+                }
+            }
+            return n;
+        }
+
+        //プロトコル0（テキストフレーム + BCC + CR）
+        void AlreliaOneLineSend()
+        {
+            byte[] Txd = System.Text.Encoding.ASCII.GetBytes(TxdText);
+            Int32 n = Txd.Length;
+            Array.Copy(Txd, TxdBuff, n);
+            if (Bcc == 1)
+            {
+                byte BccCode = BccCalc(Txd, n);
+                TxdBuff[n++] = BinAsc[BccCode >> 4];
+                TxdBuff[n++] = BinAsc[BccCode & 0x0F];
+            }
+            TxdBuff[n++] = 0x0D;
+            if (TxdControl(n) == false)
+            {
+                return;
+            }
+            TimerStart(TimeOutTimer);
+            Comsts = COMSTS.RxCRWait;
+            while (Comsts != COMSTS.RxEnd && RxdWait() == true)
+            {
+                if (RB == 0x0D)
+                {
+                    Comsts = COMSTS.RxEnd;
+                }
+                else if (RxdText.Length < ReceiveDataMAX)
+                {
+                    RxdText = RxdText + (char)RB;
+                }
+            }
+            if (Bcc == 1)
+            {
+                RxdBccCut();
+            }
+        }
+
+        /// <summary>
+        /// Modbus RTU. The reply is read field by field; Rest counts the bytes left in the field
+        /// that Comsts names. RxdText gets the reply without its CRC in hex, RxdBcc the CRC bytes
+        /// in the order received.
+        /// </summary>
+        void Modbus1OneLineSend()
+        {
+            Int32 n = HexToBin(TxdText, TxdBuff);
+            UInt16 Crc = Crc16Calc(TxdBuff, n);
+            //CRCは下位が先
+            TxdBuff[n++] = (byte)(Crc & 0xFF);
+            TxdBuff[n++] = (byte)(Crc >> 8);
+            if (TxdControl(n) == false)
+            {
+                return;
+            }
+            TimerStart(TimeOutTimer);
+            Int32 Rest = 1;
+            byte Function = 0;
+            Comsts = COMSTS.RxSlaveAddrWait;
+            while (Comsts != COMSTS.RxEnd && RxdWait() == true)
+            {
+                string Hex = BinStr[RB >> 4] + BinStr[RB & 0x0F];
+                if (Comsts == COMSTS.RxCRCWait)
+                {
+                    RxdBcc = RxdBcc + Hex;
+                }
+                else
+                {
+                    RxdText = RxdText + Hex;
+                }
+                Rest = Rest - 1;
+                if (Rest > 0)
+                {
+                    continue;
+                }
+                Rest = 2;
+                switch (Comsts)
+                {
+                    case COMSTS.RxSlaveAddrWait:
+                        Comsts = COMSTS.RxFunctionWait;
+                        Rest = 1;
+                        break;
+                    case COMSTS.RxFunctionWait:
+                        Function = RB;
+                        if ((Function & 0x80) != 0)
+                        {
+                            //異常応答
+                            Comsts = COMSTS.RxErrCodeWait;
+                            Rest = 1;
+                        }
+                        else if (Function >= 1 && Function <= 4)
+                        {
+                            Comsts = COMSTS.RxBytesWait;
+                            Rest = 1;
+                        }
+                        else if (Function == 5 || Function == 6 || Function == 15 || Function == 16)
+                        {
+                            Comsts = COMSTS.RxDataAddrWait;
+                        }
+                        else
+                        {
+                            Comsts = COMSTS.RxCRCWait;
+                        }
+                        break;
+                    case COMSTS.RxBytesWait:
+                        if (RB == 0)
+                        {
+                            Comsts = COMSTS.RxCRCWait;
+                        }
+                        else
+                        {
+                            Comsts = COMSTS.RxDatasWait;
+                            Rest = RB;
+                        }
+                        break;
+                    case COMSTS.RxDataAddrWait:
+                        if (Function == 5 || Function == 6)
+                        {
+                            Comsts = COMSTS.RxDatasWait;
+                        }
+                        else
+                        {
+                            Comsts = COMSTS.RxDataWordWait;
+                        }
+                        break;
+                    case COMSTS.RxCRCWait:
+                        Comsts = COMSTS.RxEnd;
+                        break;
+                    default:
+                        //ﾃﾞｰﾀ群、ﾜｰﾄﾞ数、異常時ｺｰﾄﾞの後はCRC
+                        Comsts = COMSTS.RxCRCWait;
+                        break;
+                }
+            }
+        }
+
+        //Modbus(ASCII)  ':' + 16進文字 + LRC + CR LF
+        void Modbus2OneLineSend()
+        {
+            byte[] Bin = new byte[ReceiveDataMAX];
+            Int32 m = HexToBin(TxdText, Bin);
+            Bin[m] = LrcCalc(Bin, m);
+            Int32 n = 0;
+            TxdBuff[n++] = (byte)':';
+            for (Int32 i = 0; i <= m; i++)
+            {
+                TxdBuff[n++] = BinAsc[Bin[i] >> 4];
+                TxdBuff[n++] = BinAsc[Bin[i] & 0x0F];
+            }
+            TxdBuff[n++] = 0x0D;
+            TxdBuff[n++] = 0x0A;
+            if (TxdControl(n) == false)
+            {
+                return;
+            }
+            TimerStart(TimeOutTimer);
+            Comsts = COMSTS.RxStartWait;
+            while (Comsts != COMSTS.RxEnd && RxdWait() == true)
+            {
+                switch (Comsts)
+                {
+                    case COMSTS.RxStartWait:
+                        if (RB == ':')
+                        {
+                            Comsts = COMSTS.RxCRWait;
+                        }
+                        break;
+                    case COMSTS.RxCRWait:
+                        if (RB == 0x0D)
+                        {
+                            Comsts = COMSTS.RxLFWait;
+                        }
+                        else if (RxdText.Length < ReceiveDataMAX)
+                        {
+                            RxdText = RxdText + (char)RB;
+                        }
+                        break;
+                    case COMSTS.RxLFWait:
+                        if (RB == 0x0A)
+                        {
+                            Comsts = COMSTS.RxEnd;
+                        }
+                        break;
+                }
+            }
+            RxdBccCut();
         }
 
         //発信動作
