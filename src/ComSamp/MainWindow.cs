@@ -2353,6 +2353,26 @@ namespace ComSamp
             {
                 GotoWaitMode();
             }
+            else if (SendMode == SENDMODE.LogingMode)
+            {
+                bool bYesNo = SaveLogingData();
+                // LogingSize 0 means no limit. Otherwise every LogingSize rows the file is closed
+                // and the next one begun with its own header: hoge.csv, hoge.1.csv, hoge.2.csv.
+                if (bYesNo == true && LogingSize != 0 && LogingSizeNow >= LogingSize)
+                {
+                    CloseLogingFile();
+                    LogingFileNumber = LogingFileNumber + 1;
+                    LogingFileName[1] = "." + Convert.ToString(LogingFileNumber);
+                    LogingSizeNow = 0;
+                    bYesNo = SaveLogingHeader();
+                }
+                if (bYesNo == false)
+                {
+                    ErrorMessageBox(ErrorMessage);
+                    CloseLogingFile();
+                    GotoWaitMode();
+                }
+            }
         }
 
         void OneLineSend()
@@ -2440,6 +2460,10 @@ namespace ComSamp
             {
                 //送受信失敗
                 ErrorMessageBox(ErrorMessage);
+                if (SendMode == SENDMODE.LogingMode)
+                {
+                    CloseLogingFile();
+                }
                 GotoWaitMode();
                 return;
             }

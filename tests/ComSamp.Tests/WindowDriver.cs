@@ -143,17 +143,40 @@ namespace ComSamp.Tests
             }
         }
 
-        public static void Click(Control parent, string text)
+        /// <summary>The next modal box is a file box: the path is typed as the file name, then Save or Open.</summary>
+        public WindowDriver AnswerFile(string path)
+        {
+            return Answer(form =>
+            {
+                foreach (Control control in form.Controls)
+                {
+                    if (control.GetType() == typeof(ComboBox) && ((ComboBox)control).DropDownStyle == ComboBoxStyle.DropDown)
+                    {
+                        control.Text = path;
+                    }
+                }
+                if (!Click(form, "Save"))
+                {
+                    Click(form, "Open");
+                }
+            });
+        }
+
+        public static bool Click(Control parent, string text)
         {
             foreach (Control control in parent.Controls)
             {
                 if (control is Button && control.Text == text)
                 {
                     ((Button)control).PerformClick();
-                    return;
+                    return true;
                 }
-                Click(control, text);
+                if (Click(control, text))
+                {
+                    return true;
+                }
             }
+            return false;
         }
 
         /// <summary>Pumps the UI thread until the condition holds.</summary>
