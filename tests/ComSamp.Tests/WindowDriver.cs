@@ -75,8 +75,12 @@ namespace ComSamp.Tests
         /// Starts the program afresh: the settings folder holds only the given lines (keys left out
         /// keep their defaults), written as the program writes them.
         /// </summary>
-        public WindowDriver(string comSetting = null, string initSetting = null)
+        public WindowDriver(string comSetting = null, string initSetting = null, int errorBoxes = 0)
         {
+            for (int i = 0; i < errorBoxes; i++)
+            {
+                Answer("OK");
+            }
             if (Directory.Exists(SettingFolder))
             {
                 Directory.Delete(SettingFolder, true);
@@ -101,6 +105,8 @@ namespace ComSamp.Tests
             var done = new ManualResetEvent(false);
             UiQueue.Add(() =>
             {
+                // A dialog that is kept and shown again by a later call counts as a new box.
+                answered.Clear();
                 var timer = new System.Windows.Forms.Timer { Interval = 50 };
                 timer.Tick += (s, e) => AnswerBoxes();
                 timer.Start();
@@ -136,8 +142,16 @@ namespace ComSamp.Tests
                 {
                     answered.Add(form);
                     Boxes.Add(form.GetType().Name);
-                    Assert.True(answers.Count > 0, "unexpected modal box " + form.GetType().Name);
-                    answers.Dequeue()(form);
+                    if (answers.Count == 0)
+                    {
+                        var text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                        form.Close();
+                        Assert.Fail("unexpected modal box " + form.GetType().Name + " " + (text == null ? "" : text.GetValue(form)));
+                    }
+                    // Run from the box's own loop, not inside the tick, so that a box it opens in
+                    // turn is answered by the next tick.
+                    var step = answers.Dequeue();
+                    form.BeginInvoke((Action)(() => step(form)));
                     return;
                 }
             }
@@ -202,7 +216,12 @@ namespace ComSamp.Tests
 
         public object Get(string name)
         {
-            return typeof(MainWindow).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Window);
+            return Field(Window, name);
+        }
+
+        public static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
         public T Get<T>(string name, int row)
