@@ -269,9 +269,12 @@ namespace ComSamp.Tests
         {
             Ui(() =>
             {
-                Answer("OK");
-                Window.Close();
-                Window.Dispose();
+                if (!Window.IsDisposed)
+                {
+                    Answer("OK");
+                    Window.Close();
+                    Window.Dispose();
+                }
             });
         }
     }

@@ -164,6 +164,19 @@ namespace ComSamp.Tests
         }
 
         [Fact]
+        public void CloseAsksThenEndsTheProgram()
+        {
+            using (var w = new WindowDriver())
+            {
+                w.Answer("Cancel").Press("MenuClose_Click");
+                Assert.True(w.Window.Visible);
+                w.Answer("OK").Press("MenuClose_Click");
+                Assert.False(w.Window.Visible);
+                Assert.False(((System.IO.Ports.SerialPort)w.Get("serialPort1")).IsOpen);
+            }
+        }
+
+        [Fact]
         public void ClearButtonsAskFirst()
         {
             using (var w = new WindowDriver())
