@@ -2322,6 +2322,12 @@ namespace ComSamp
         //1パス送信開始
         void OneLoopSend()
         {
+            // A line sent before Stop may still be waiting for its reply: nothing is started then.
+            if (Comfunc.IsBusy == true)
+            {
+                GotoWaitMode();
+                return;
+            }
             TimerStart(AccessTimer);
             RequestLineNumber = LineNumberSet(0);
             if (RequestLineNumber < LineSize)
@@ -2338,6 +2344,11 @@ namespace ComSamp
         //1行のみ送信（ダブルクリック、Enter）
         void SendReqesut(object sender)
         {
+            if (Comfunc.IsBusy == true)
+            {
+                GotoWaitMode();
+                return;
+            }
             RequestLineNumber = ((SendData)sender).Index;
             OneLineSend();
         }

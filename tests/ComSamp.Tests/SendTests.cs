@@ -142,6 +142,9 @@ namespace ComSamp.Tests
                 Assert.Equal("OneLoopMode", w.Mode);
                 w.Press("SendButton_Click");
                 Assert.Equal("WaitMode", w.Mode);
+                // Send again while the first line still waits for its reply: nothing starts.
+                w.Press("SendButton_Click");
+                Assert.Equal("WaitMode", w.Mode);
                 w.Pump(800);
                 Assert.Equal("", w.Received(1));
             }
