@@ -1112,9 +1112,9 @@ namespace ComSamp
             {
                 MenuSaveAsFile_Click(sender, e);
             }
-            else
+            else if (SaveSettingFile(SettingFileName) == false)
             {
-                SaveSettingFile(SettingFileName);
+                ErrorMessageBox(ErrorMessage);
             }
         }
 
@@ -1166,7 +1166,10 @@ namespace ComSamp
                 LogingSize = (Int32)InitSettingWindow.LogingSize.Value;
                 // The rows are rebuilt before the file is saved, so a new LineSize shows at once.
                 PanelReflesh();
-                InitSettingFileSave();
+                if (InitSettingFileSave() == false)
+                {
+                    ErrorMessageBox(ErrorMessage);
+                }
             }
         }
 
@@ -1213,7 +1216,10 @@ namespace ComSamp
                 //その他の通信表示部をセットする
                 ComSampSetup();
                 //設定ファイルに保存する
-                ComSettingFileSave();
+                if (ComSettingFileSave() == false)
+                {
+                    ErrorMessageBox(ErrorMessage);
+                }
             }
         }
 
@@ -1242,8 +1248,12 @@ namespace ComSamp
         {
             //パスの構造体配列を取得する
             string[] path = e.Data.GetData(System.Windows.Forms.DataFormats.FileDrop) as string[];
-            // Only the first dropped file is opened, and any others are ignored.
-            OpenFile(path[0]);
+            // Only the first dropped file is opened, and any others are ignored. As with File >
+            // Open, nothing is opened while a pass is running.
+            if (MenuOpenFile.Enabled == true)
+            {
+                OpenFile(path[0]);
+            }
         }
 
         private void SendData_MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -1412,8 +1422,8 @@ namespace ComSamp
                     {
                         break;
                     }
-                    // A SendData line is split on commas, so send text containing a comma shifts
-                    // the check-box flag into a later field.
+                    // A SendData line is split on commas. Send text may hold commas itself, so the
+                    // text is every field between the line number and the check-box flag, the last.
                     Temp = (str).Split(',');
                     //送信データ行
                     if (Temp[0] == "SendData")
@@ -1425,14 +1435,14 @@ namespace ComSamp
                         if (i >= 1 && i <= 99)
                         {
                             i = i - 1;
-                            SendData[i].Text = Temp[2];
+                            SendData[i].Text = string.Join(",", Temp, 2, Temp.Length - 3);
                             // Only "0" and "1" change the check box. Any other value leaves it
                             // unticked from the clear above.
-                            if (Temp[3] == "0")
+                            if (Temp[Temp.Length - 1] == "0")
                             {
                                 SendSw[i].Checked = false;
                             }
-                            else if (Temp[3] == "1")
+                            else if (Temp[Temp.Length - 1] == "1")
                             {
                                 SendSw[i].Checked = true;
                             }
@@ -1511,8 +1521,8 @@ namespace ComSamp
             dialog.Filter = "csv file(*.csv)|*.csv" + "|" + "all file(*.*)|*.*";
             if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                //hoge.log → hoge.*.log
-                FileNameCut = dialog.FileName.Split('.');
+                //hoge.log → hoge.*.log (cut at the file name's last dot only)
+                FileNameCut = new string[] { System.IO.Path.ChangeExtension(dialog.FileName, null), System.IO.Path.GetExtension(dialog.FileName).TrimStart('.') };
                 //hoge.0.log
                 LogingFileName[0] = FileNameCut[0];
                 // LogingFileName[1] is the middle part placed between the base name and the
@@ -1664,11 +1674,11 @@ namespace ComSamp
             SaveData = SaveData + ":";
             SaveData = SaveData + Convert.ToString(Now.Second);
             SaveData = SaveData + ",";
-            // The elapsed time is written as seconds, a dot, and the millisecond remainder. The
-            // remainder is not zero-padded, so 12005 ms is written as "12.5".
+            // The elapsed time is written as seconds, a dot, and the millisecond remainder in three
+            // digits, so 12005 ms is written as "12.005".
             SaveData = SaveData + Convert.ToString(LogingTimer / 1000);
             SaveData = SaveData + ".";
-            SaveData = SaveData + Convert.ToString(LogingTimer % 1000);
+            SaveData = SaveData + (LogingTimer % 1000).ToString("000");
 
             switch (Protocol)
             {
@@ -1690,11 +1700,11 @@ namespace ComSamp
                                 if (ReadMessage.Length >= 8)
                                 {
                                     // For protocol 0, a reply with 'a' at index 3 is logged as the
-                                    // text from index 7 up to the first ')'. If no ')' exists,
-                                    // IndexOf returns -1 and Substring throws.
-                                    if (ReadMessage[3] == 'a')
+                                    // text from index 7 up to the first ')' after it. A reply with
+                                    // no such ')' is logged as it stands.
+                                    if (ReadMessage[3] == 'a' && ReadMessage.IndexOf(')', 7) >= 0)
                                     {
-                                        SaveData = SaveData + ReadMessage.Substring(7, ReadMessage.IndexOf(')') - 7);
+                                        SaveData = SaveData + ReadMessage.Substring(7, ReadMessage.IndexOf(')', 7) - 7);
                                     }
                                     else
                                     {

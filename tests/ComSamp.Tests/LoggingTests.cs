@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Xunit;
 
@@ -70,6 +71,24 @@ namespace ComSamp.Tests
                 Stop(w);
                 Assert.Equal(new[] { "log.csv" }, Array.ConvertAll(Directory.GetFiles(dir), Path.GetFileName));
                 Assert.True(File.ReadAllLines(Path.Combine(dir, "log.csv"), Encoding.UTF32).Length >= 6);
+            }
+        }
+
+        [Fact]
+        public void RowsKeepTheLogNameTheMillisecondsAndAValueAfterABracketInTheChannel()
+        {
+            string dir = Path.Combine(Folder(), "v1.2");
+            Directory.CreateDirectory(dir);
+            using (var w = new WindowDriver("ComPort=" + WindowDriver.Port(0) + "\nIntervalTime=1005\n"))
+            {
+                w.Lines("(01w0)2abc)", "(01r0)2)");
+                w.AnswerFile(Path.Combine(dir, "log.csv")).Press("StartStop_Click");
+                w.Until(() => (int)w.Get("LogingSizeNow") == 2);
+                Stop(w);
+                string[] rows = File.ReadAllLines(Path.Combine(dir, "log.csv"), Encoding.UTF32);
+                Assert.Equal(5, rows.Length);
+                Assert.Equal(new[] { "0.000", "abc", "abc" }, rows[3].Split(',').Skip(2).Take(3));
+                Assert.Matches(@"^[0-9]+\.0[0-9][0-9]$", rows[4].Split(',')[2]);
             }
         }
     }

@@ -62,7 +62,7 @@ namespace ComSamp.Tests
                 {
                     for (int i = 0; i < 99; i++)
                     {
-                        w.Get<TextBox>("SendData", i).Text = "line" + i;
+                        w.Get<TextBox>("SendData", i).Text = "line," + i;
                         w.Get<CheckBox>("SendSw", i).Checked = i % 3 == 0;
                     }
                 });
@@ -75,11 +75,16 @@ namespace ComSamp.Tests
                 w.AnswerFile(path).Press("MenuOpenFile_Click");
                 for (int i = 0; i < 98; i++)
                 {
-                    Assert.Equal("line" + i, w.Get<TextBox>("SendData", i).Text);
+                    Assert.Equal("line," + i, w.Get<TextBox>("SendData", i).Text);
                     Assert.Equal(i % 3 == 0, w.Get<CheckBox>("SendSw", i).Checked);
                 }
                 Assert.Equal("changed", w.Get<TextBox>("SendData", 98).Text);
                 Assert.Equal(3, w.Boxes.Count);
+                // A file that can no longer be written is reported on Save.
+                File.Delete(path);
+                Directory.CreateDirectory(path);
+                w.Answer("OK").Press("MenuSaveFile_Click");
+                Assert.Equal(4, w.Boxes.Count);
             }
         }
 
