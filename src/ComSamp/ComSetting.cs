@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO.Ports;
 using System.Resources;
 using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace ComSamp
@@ -80,15 +79,15 @@ namespace ComSamp
 		/// </summary>
 		public ComSetting()
 		{
-			var enterFlag = false;
+			var setupCompleted = false;
 			try
 			{
 				WindowSetup();
-				enterFlag = true;
+				setupCompleted = true;
 			}
 			finally
 			{
-				if (!enterFlag)
+				if (!setupCompleted)
 				{
 					base.Dispose(true);
 				}
@@ -97,10 +96,9 @@ namespace ComSamp
 
 		private void DisposeComponents()
 		{
-			var enabledDisposing = components;
-			if (enabledDisposing != null)
+			if (components != null)
 			{
-				enabledDisposing.Dispose();
+				components.Dispose();
 			}
 		}
 		protected void InitializeComponent()
@@ -421,7 +419,7 @@ namespace ComSamp
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool isDisposing)
+		protected override void Dispose(bool isDisposing)
 		{
 			// The return inside try still runs the finally, so base.Dispose(true) follows the
 			// components even if disposing them throws; base.Dispose(false) runs only when not

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Resources;
 using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace ComSamp
@@ -18,7 +17,7 @@ namespace ComSamp
 
 		private GroupBox DisplayGroup;
 
-		private Label LogingLineMaxSizeLabel;
+		private Label LineSizeLinelabel;
 
 		public NumericUpDown LineSize;
 
@@ -53,15 +52,15 @@ namespace ComSamp
 		/// </summary>
 		public InitSetting()
 		{
-			var senderInfo = false;
+			var setupCompleted = false;
 			try
 			{
 				WindowSetup();
-				senderInfo = true;
+				setupCompleted = true;
 			}
 			finally
 			{
-				if (!senderInfo)
+				if (!setupCompleted)
 				{
 					base.Dispose(true);
 				}
@@ -70,10 +69,9 @@ namespace ComSamp
 
 		private void DisposeComponents()
 		{
-			var container = components;
-			if (container != null)
+			if (components != null)
 			{
-				container.Dispose();
+				components.Dispose();
 			}
 		}
 		protected void InitializeComponent()
@@ -88,7 +86,7 @@ namespace ComSamp
 		{
 			ComponentResourceManager resources = new ComponentResourceManager(typeof(InitSetting));
 			DisplayGroup = new GroupBox();
-			LogingLineMaxSizeLabel = new Label();
+			LineSizeLinelabel = new Label();
 			LineSize = new NumericUpDown();
 			LineMaxLabel = new Label();
 			WindowStyleLabel = new Label();
@@ -105,7 +103,7 @@ namespace ComSamp
 
 			//DisplayGroup
 			//
-            DisplayGroup.Controls.Add(LogingLineMaxSizeLabel);
+            DisplayGroup.Controls.Add(LineSizeLinelabel);
             DisplayGroup.Controls.Add(LineSize);
             DisplayGroup.Controls.Add(LineMaxLabel);
             DisplayGroup.Controls.Add(WindowStyleLabel);
@@ -117,13 +115,13 @@ namespace ComSamp
             DisplayGroup.TabStop = false;
             DisplayGroup.Text = "Display Setting";
             //
-            //LogingLineMaxSizeLabel
+            //LineSizeLinelabel
             //
-            LogingLineMaxSizeLabel.AutoSize = true;
+            LineSizeLinelabel.AutoSize = true;
             // Placed 3 px right of the numeric box, which ends at 100 + 87 = 187.
-            LogingLineMaxSizeLabel.Location = new Point(190, 48);
-            LogingLineMaxSizeLabel.TabStop = false;
-            LogingLineMaxSizeLabel.Text = "Line";
+            LineSizeLinelabel.Location = new Point(190, 48);
+            LineSizeLinelabel.TabStop = false;
+            LineSizeLinelabel.Text = "Line";
             //
             //LineSize
             //
@@ -261,7 +259,7 @@ namespace ComSamp
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool isDisposing)
+		protected override void Dispose(bool isDisposing)
 		{
             // The return inside try still runs the finally, so base.Dispose(true) follows the
             // components even if disposing them throws; base.Dispose(false) runs only when not

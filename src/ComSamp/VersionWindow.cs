@@ -21,16 +21,16 @@ namespace ComSamp
 		{
 			// Stays false unless WindowSetup returns normally, so the finally block can tell a
 			// failed build from a good one.
-			bool m_RecLineCheck = false;
+			bool setupCompleted = false;
 
 			try
 			{
 				WindowSetup();
-				m_RecLineCheck = true;
+				setupCompleted = true;
 			}
 			finally
 			{
-				if (!m_RecLineCheck)
+				if (!setupCompleted)
 				{
 					// Releases whatever the form already holds when setup throws; the exception
 					// still propagates to the caller after this.
@@ -140,7 +140,7 @@ namespace ComSamp
 
 
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
+		protected override void Dispose(bool disposing)
 		{
 			// Only on an explicit dispose are the owned components released; the finalizer path
 			// goes straight to the base.

@@ -16,21 +16,21 @@ namespace CrtImplementationDetails
 		[SecuritySafeCritical]
 		internal void AddHandler(EventHandler handler)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			RuntimeHelpers.PrepareConstrainedRegions();
 			try
 			{
 				RuntimeHelpers.PrepareConstrainedRegions();
-				// flag becomes true only once the lock is held, so the finally releases only a
+				// lockTaken becomes true only once the lock is held, so the finally releases only a
 				// lock this call owns.
-				Monitor.Enter(@lock, ref flag);
+				Monitor.Enter(@lock, ref lockTaken);
 				// Prepares the handler ahead of time so it can be run during shutdown.
 				RuntimeHelpers.PrepareDelegate(handler);
 				Push(handler);
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(@lock);
 				}
