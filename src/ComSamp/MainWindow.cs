@@ -559,7 +559,7 @@ namespace ComSamp
             SendLamp = new System.Windows.Forms.Label[numberTbl_ubound + 1];
 
             //1行目以下
-            for (Int32 i = 0; i <= (numberTbl_ubound + 1) - 1; i++)
+            for (Int32 i = 0; i <= numberTbl_ubound; i++)
             {
                 // PointYTbl puts rows 17 px apart with a 7 px extra gap after every fifth row. For
                 // example, 0, 17, 34, 51, 68, then 92.
@@ -1017,20 +1017,13 @@ namespace ComSamp
 
         private void MainWindow_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
-            bool bCancel = e.Cancel;
-
-            Int32 Button;
-
             // Only Cancel keeps the window open. Any other result lets it close.
-            Button = Convert.ToInt32(QuestionMessageBox("Is it okay to finish?"));
-
-            switch (Button)
+            switch (QuestionMessageBox("Is it okay to finish?"))
             {
-                case (Int32)System.Windows.Forms.DialogResult.Cancel:
-                    bCancel = true;
+                case System.Windows.Forms.DialogResult.Cancel:
+                    e.Cancel = true;
                     break;
             }
-            e.Cancel = bCancel;
         }
 
         private void MainWindow_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e)
@@ -1056,7 +1049,7 @@ namespace ComSamp
         private void MainWindow_Resize(object sender, System.EventArgs e)
         {
             Int32 No;
-            Int32 MoveX, LampX, Kiriage, BccX, Chx, Gap, Lineh;
+            Int32 MoveX, LampX, Kiriage, BccX, Chx, Lineh;
             Size SdCoWd;
             Point pt;
             // The two text columns share the panel width after a fixed 136 px is taken off. For
@@ -1066,7 +1059,6 @@ namespace ComSamp
             MoveX = Chx + 45;
             BccX = Chx + MoveX + 7;
             LampX = BccX + 48;
-            Gap = 6;
             Kiriage = 4;
             Lineh = 16;
             SdCoWd = new Size(Chx, Lineh);
@@ -1077,7 +1069,7 @@ namespace ComSamp
             ReceiveClear.Location = new Point(MoveX + 50, pt.Y);
             // All 99 rows are moved, including hidden ones, so rows added later by PanelReflesh
             // line up already.
-            for (No = 0; No <= (numberTbl_ubound + 1) - 1; No++)
+            for (No = 0; No <= numberTbl_ubound; No++)
             {
                 pt = ReceiveData[No].Location;
                 ReceiveData[No].Location = new Point(MoveX, pt.Y);
@@ -1120,14 +1112,13 @@ namespace ComSamp
 
         private void MenuSaveAsFile_Click(object sender, System.EventArgs e)
         {
-            bool bSaveMemory = true;
             //名前を付けて保存ダイアログを表示
             System.Windows.Forms.SaveFileDialog dialog = new System.Windows.Forms.SaveFileDialog();
             dialog.Filter = "text file(*.txt)|*.txt" + "|" + "all file(*.*)|*.*";
             if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 // The setting file name is updated only after a successful write.
-                if (SaveSettingFile(dialog.FileName) == bSaveMemory)
+                if (SaveSettingFile(dialog.FileName) == true)
                 {
                     SettingFileName = dialog.FileName;
                 }
@@ -1146,8 +1137,6 @@ namespace ComSamp
 
         private void MenuInitSetting_Click(object sender, System.EventArgs e)
         {
-            bool bStatus = true;
-
             // SaveRequest is cleared before the dialog is shown, so closing it any other way
             // leaves the settings unchanged.
             InitSettingWindow.SaveRequest = false;
@@ -1158,7 +1147,7 @@ namespace ComSamp
             //モーダル
             InitSettingWindow.ShowDialog();
 
-            if (InitSettingWindow.SaveRequest == bStatus)
+            if (InitSettingWindow.SaveRequest == true)
             {
                 WindowStyle = InitSettingWindow.WindowStyle.SelectedIndex;
                 LineSize = (Int32)InitSettingWindow.LineSize.Value;
@@ -1175,8 +1164,6 @@ namespace ComSamp
 
         private void MenuComSetting_Click(object sender, System.EventArgs e)
         {
-            bool bstatus = true;
-
             ComSettingWindow.SaveRequest = false;
             // The port list is read again each time the dialog opens, so ports added or removed
             // since start-up appear.
@@ -1201,7 +1188,7 @@ namespace ComSamp
             ComSettingWindow.IntervalTime.Value = IntervalTime;
             ComSettingWindow.DelayTime.Value = DelayTime;
             ComSettingWindow.ShowDialog();
-            if (ComSettingWindow.SaveRequest == bstatus)
+            if (ComSettingWindow.SaveRequest == true)
             {
                 Port = ComSettingWindow.Port.Text;
                 DataBits = ComSettingWindow.DataBits.SelectedIndex;
@@ -1235,10 +1222,9 @@ namespace ComSamp
 
         private void MainWindow_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
         {
-            bool bPresence = true;
             // Drops are accepted only when file paths are offered. Any other data leaves Effect at
             // its default, so nothing can be dropped.
-            if (e.Data.GetDataPresent(System.Windows.Forms.DataFormats.FileDrop) == bPresence)
+            if (e.Data.GetDataPresent(System.Windows.Forms.DataFormats.FileDrop) == true)
             {
                 e.Effect = System.Windows.Forms.DragDropEffects.All;
             }
@@ -1261,7 +1247,7 @@ namespace ComSamp
             if(SendMode == SENDMODE.WaitMode)
             {
                 SendMode = SENDMODE.OneDataMode;
-                SendReqesut(sender);
+                OneDataSend(sender);
             }
         }
 
@@ -1272,17 +1258,14 @@ namespace ComSamp
                 if(SendMode == SENDMODE.WaitMode)
                 {
                     SendMode = SENDMODE.OneDataMode;
-                    SendReqesut(sender);
+                    OneDataSend(sender);
                 }
             }
         }
 
         private void SendButton_Click(object sender, System.EventArgs e)
         {
-            // The mode is copied once, so the branch chosen is not affected by the mode changes
-            // made inside it.
-            SENDMODE TmpSendMode = SendMode;
-            switch (TmpSendMode)
+            switch (SendMode)
             {
                 case SENDMODE.WaitMode:
                     // The mode is changed before sending, so double-click and Enter on a line are
@@ -1300,8 +1283,7 @@ namespace ComSamp
 
         private void RepeatButton_Click(object sender, System.EventArgs e)
         {
-            SENDMODE TmpSendMode = SendMode;
-            switch (TmpSendMode)
+            switch (SendMode)
             {
                 case SENDMODE.WaitMode:
                     GotoRepeatMode();
@@ -1319,9 +1301,7 @@ namespace ComSamp
 
         private void StartStop_Click(object sender, System.EventArgs e)
         {
-            SENDMODE TmpSendMode = SendMode;
-
-            switch (TmpSendMode)
+            switch (SendMode)
             {
                 case SENDMODE.WaitMode:
                     // The elapsed time, row count and file number are reset before the file
@@ -1357,7 +1337,7 @@ namespace ComSamp
             if (QuestionMessageBox("Is it okay to delete?") == System.Windows.Forms.DialogResult.OK)
             {
                 //送信データ削除
-                SedDataClear();
+                SendDataClear();
             }
         }
 
@@ -1407,7 +1387,7 @@ namespace ComSamp
             SettingFileName = FileName;
             // Both sets of lines are cleared first, so a file that lists only some lines leaves
             // all the others empty and unticked.
-            SedDataClear();
+            SendDataClear();
             ReceiveDataClear();
             try
             {
@@ -1424,7 +1404,7 @@ namespace ComSamp
                     }
                     // A SendData line is split on commas. Send text may hold commas itself, so the
                     // text is every field between the line number and the check-box flag, the last.
-                    Temp = (str).Split(',');
+                    Temp = str.Split(',');
                     //送信データ行
                     if (Temp[0] == "SendData")
                     {
@@ -1432,7 +1412,7 @@ namespace ComSamp
                         // Line numbers in the file are 1-based, from 01 to 99, and are mapped to
                         // array index 0 to 98. Numbers out of range are reported, but the rest of
                         // the file still loads.
-                        if (i >= 1 && i <= 99)
+                        if (i >= LineSizeMin && i <= LineSizeMax)
                         {
                             i = i - 1;
                             SendData[i].Text = string.Join(",", Temp, 2, Temp.Length - 3);
@@ -1453,9 +1433,8 @@ namespace ComSamp
                         }
                     }
                 }
-                Point pt = new Point(0,0);
                 // The scroll position is reset so line 01 is visible after loading.
-                panel1.AutoScrollPosition = pt;
+                panel1.AutoScrollPosition = new Point(0,0);
             }
             catch (Exception ex)
             {
@@ -1594,14 +1573,12 @@ namespace ComSamp
         bool OpenLogingFile()
         {
             string FileName;
-            string[] Temp;
             bool bYesNo= true;
 
-            Temp = LogingFileName;
-            FileName = Temp[0];
+            FileName = LogingFileName[0];
             // The file name is built from base + middle part + "." + extension. With an empty
             // middle part, "hoge.csv" comes back unchanged.
-            FileName = FileName + Temp[1];
+            FileName = FileName + LogingFileName[1];
             FileName = FileName + ".";
             FileName = FileName + LogingFileName[2];
             try
@@ -1840,7 +1817,7 @@ namespace ComSamp
 
                     // Lines are split on '='. Comment lines that start with ';' and blank lines
                     // match no key and are skipped.
-                    Temp = (str).Split('=');
+                    Temp = str.Split('=');
                     //ウインドウスタイル
                     if (Temp[0] == "WindowStyle")
                     {
@@ -1905,9 +1882,7 @@ namespace ComSamp
             if (Message != "")
             {
                 //エラーメッセージ
-                string InitSettingStr;
-                InitSettingStr = "InitSetting.ini";
-                ErrorMessage = InitSettingStr;
+                ErrorMessage = "InitSetting.ini";
                 ErrorMessage = ErrorMessage + " File Format Error";
                 ErrorMessage = ErrorMessage + "\n";
                 ErrorMessage = ErrorMessage + Message;
@@ -1938,7 +1913,7 @@ namespace ComSamp
                         break;
                     }
 
-                    Temp = (str).Split('=');
+                    Temp = str.Split('=');
                     //通信ポート
                     if (Temp[0] == "ComPort")
                     {
@@ -2075,9 +2050,7 @@ namespace ComSamp
             if (Message != "")
             {
                 //エラーメッセージ
-                string ComSettingStr;
-                ComSettingStr = "ComSetting.ini";
-                ErrorMessage = ComSettingStr;
+                ErrorMessage = "ComSetting.ini";
                 ErrorMessage = ErrorMessage + " File Format Error";
                 ErrorMessage = ErrorMessage + "\n";
                 ErrorMessage = ErrorMessage + Message;
@@ -2194,7 +2167,6 @@ namespace ComSamp
         /// </summary>
         Int32 jlimitw(Int32 x, Int32 min, Int32 max)
         {
-            Int32 limitw;
             if (x < min)
             {
                 x = min;
@@ -2203,8 +2175,7 @@ namespace ComSamp
             {
                 x = max;
             }
-            limitw = x;
-            return limitw;
+            return x;
         }
 
         /// <summary>
@@ -2306,12 +2277,11 @@ namespace ComSamp
         /// </summary>
         Int32 LineNumberSet(Int32 LineNumber)
         {
-            bool bPresence = true;
             while (true)
             {
                 if (LineNumber < LineSize)
                 {
-                    if (SendSw[LineNumber].Checked == bPresence)
+                    if (SendSw[LineNumber].Checked == true)
                     {
                         if (SendData[LineNumber].Text != "")
                         {
@@ -2352,7 +2322,7 @@ namespace ComSamp
         }
 
         //1行のみ送信（ダブルクリック、Enter）
-        void SendReqesut(object sender)
+        void OneDataSend(object sender)
         {
             if (Comfunc.IsBusy == true)
             {
@@ -2398,11 +2368,9 @@ namespace ComSamp
 
         void OneLineSend()
         {
-            Color BackColor;
-            BackColor = SystemColors.Control;
             // The lamp is greyed before the send. The Lime colour from ReceiveDataClear is what
             // shows a line that has not been sent.
-            SendLamp[RequestLineNumber].BackColor = BackColor;
+            SendLamp[RequestLineNumber].BackColor = SystemColors.Control;
 
             TxdText = SendData[RequestLineNumber].Text;
             if (AutoClear == 1)
@@ -2416,7 +2384,7 @@ namespace ComSamp
             Comfunc.RunWorkerAsync();
         }
 
-        void SedDataClear()
+        void SendDataClear()
         {
             for (Int32 i = 0; i <= numberTbl_ubound; i++)
             {
